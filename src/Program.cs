@@ -32,7 +32,7 @@ try
 
     Console.WriteLine("Downloading the latest add-in...");
     using HttpClient http = new() { Timeout = TimeSpan.FromSeconds(120) };
-    byte[] zipBytes = http.GetByteArrayAsync(DownloadUrl).GetAwaiter().GetResult();
+    byte[] zipBytes = http.GetByteArrayAsync(Environment.GetEnvironmentVariable("ADDIN_DOWNLOAD_URL") ?? DownloadUrl).GetAwaiter().GetResult();
 
     MemoryStream ms = new(zipBytes);
     using ZipArchive archive = new(ms);
