@@ -34,8 +34,7 @@ try
     using HttpClient http = new() { Timeout = TimeSpan.FromSeconds(120) };
     byte[] zipBytes = http.GetByteArrayAsync(Environment.GetEnvironmentVariable("ADDIN_DOWNLOAD_URL") ?? DownloadUrl).GetAwaiter().GetResult();
 
-    MemoryStream ms = new(zipBytes);
-    using ZipArchive archive = new(ms);
+    using ZipArchive archive = new(new MemoryStream(zipBytes));
     // overwrite: true - a re-run lays the updated files over the installed ones.
     archive.ExtractToDirectory(addinsDir, overwriteFiles: true);
 
